@@ -1,0 +1,114 @@
+// Stand-in for the Perforce .NET API's command (see Server.cs): "sync" of
+// //path/...@N copies the depot's files at change N into the client's Root, the
+// client's stream folder mapping onto Root.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace Perforce.P4
+{
+    public class StringList : List<string>
+    {
+        public StringList(IEnumerable<string> _items) : base(_items) { }
+
+        public override string ToString()
+        {
+            return string.Join(" ", this);
+        }
+    }
+
+    public class P4Command
+    {
+        private Connection m_Connection;
+
+        public string Cmd { get; private set; }
+        public bool Tagged { get; private set; }
+        public StringList Args { get; private set; }
+
+        internal P4Command(Connection _connection, string _cmd, bool _tagged, string[] _args)
+        {
+            m_Connection = _connection;
+            Cmd = _cmd;
+            Tagged = _tagged;
+            Args = new StringList(_args);
+        }
+
+        public void Run()
+        {
+            m_Connection.CheckConnected();
+            if (Cmd != "sync")
+                throw new NotSupportedException("Unknown command " + Cmd);
+
+            Client client = m_Connection.Client;
+            if (client == null || string.IsNullOrEmpty(client.Root))
+                throw new InvalidOperationException("No client workspace set on the connection");
+
+            foreach (string fileSpec in Args)
+            {
+                Sync(m_Connection.Server.Address.Uri, client, fileSpec);
+            }
+        }
+
+        /// <summary>
+        /// Without @N the latest change is synced; with it, the latest change up to N.
+        /// </summary>
+        private static void Sync(string _depot, Client _client, string _fileSpec)
+        {
+            int at = _fileSpec.LastIndexOf('@');
+            string path = at < 0 ? _fileSpec : _fileSpec.Substring(0, at);
+            IEnumerable<int> changes = Depot.Changelists(_depot);
+            if (at >= 0)
+            {
+                int wanted = int.Parse(_fileSpec.Substring(at + 1));
+                changes = changes.Where(id => id <= wanted);
+            }
+            if (!changes.Any())
+                throw new InvalidOperationException(_fileSpec + " - no such file(s).");
+
+            string changeDir = Path.Combine(_depot, changes.Max().ToString());
+            bool recursive = path.EndsWith("/...");
+            string local = Depot.LocalPath(changeDir, recursive ? path.Substring(0, path.Length - 4) : path);
+            string streamDir = Depot.LocalPath(changeDir, _client.Stream ?? "//");
+
+            string[] files = recursive
+                ? (Directory.Exists(local) ? Directory.GetFiles(local, "*", SearchOption.AllDirectories) : new string[0])
+                : (File.Exists(local) ? new[] { local } : new string[0]);
+            foreach (string file in files)
+            {
+                if (!file.StartsWith(streamDir + Path.DirectorySeparatorChar))
+                    continue;
+                string target = Path.Combine(_client.Root, file.Substring(streamDir.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
+            }
+        }
+    }
+
+    internal static class Depot
+    {
+        /// <summary>
+        /// The numbered sub-folders of the depot folder.
+        /// </summary>
+        public static IEnumerable<int> Changelists(string _depot)
+        {
+            List<int> ids = new List<int>();
+            foreach (string dir in Directory.GetDirectories(_depot))
+            {
+                int id;
+                if (int.TryParse(Path.GetFileName(dir), out id))
+                    ids.Add(id);
+            }
+            return ids;
+        }
+
+        /// <summary>
+        /// //Game/main in the folder of a change is that folder's Game/main.
+        /// </summary>
+        public static string LocalPath(string _changeDir, string _depotPath)
+        {
+            string relative = _depotPath.TrimStart('/').TrimEnd('/').Replace('/', Path.DirectorySeparatorChar);
+            return relative.Length == 0 ? _changeDir : Path.Combine(_changeDir, relative);
+        }
+    }
+}
