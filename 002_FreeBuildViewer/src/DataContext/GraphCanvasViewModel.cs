@@ -115,7 +115,7 @@ namespace FreeBuildViewer.DataContext
         public bool HasChanged { get { return m_HasChanged; } set { m_HasChanged = value; if (OnHasChanged != null) { OnHasChanged(value); } } }
         private bool m_HasChanged;
 
-        private ObservableCollection<object> Elements { get { return (ObservableCollection<object>)GetValue(m_Elements); } set { SetValue(m_Elements, value); } }
+        public ObservableCollection<object> Elements { get { return (ObservableCollection<object>)GetValue(m_Elements); } set { SetValue(m_Elements, value); } }
 
         #endregion
 

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using FreeBuildViewer.DataContext;
+using FreeBuildViewer.Dockable.Graph;
 using FreeBuildViewer.Helper;
 
 namespace FreeBuildViewer.Widgets
@@ -19,6 +20,20 @@ namespace FreeBuildViewer.Widgets
         public GraphCanvasWidget()
         {
             InitializeComponent();
+            DataContext = ( ( MainWindow )Application.Current.MainWindow ).Graph;
+        }
+
+        /// <summary>
+        /// A worker dragged from the node browser becomes a node where it is dropped.
+        /// </summary>
+        private void layoutRoot_Drop( object sender, DragEventArgs e )
+        {
+            if ( !e.Data.GetDataPresent( "myWidgetId" ) )
+                return;
+
+            NodeWidgetViewModel node = NodeFactory.CreateNode( ( int )e.Data.GetData( "myWidgetId" ), ViewModel );
+            node.Position = ViewModel.GetGraphPositionFromMousePosition( e.GetPosition( this ) );
+            ViewModel.AddNode( node );
         }
 
         private GraphCanvasViewModel ViewModel

@@ -74,7 +74,7 @@ namespace FreeBuildViewer.Widgets
         /// <param name="e">Parameters.</param>
         protected void Connector_PreviewMouseUp( object sender, MouseButtonEventArgs e )
         {
-            PinWidgetViewModel      pinModel    = ( PinWidgetViewModel )DataContext;
+            FreeBuildViewer.DataContext.PinWidgetViewModel pinModel = ( FreeBuildViewer.DataContext.PinWidgetViewModel )DataContext;
             GraphCanvasViewModel    graphModel  = pinModel.Node.Graph;
             
             if ( graphModel.IsMakingConnection )
@@ -126,7 +126,7 @@ namespace FreeBuildViewer.Widgets
             // TransformToAncestor throws.
             ConnectorOffset                                 = m_ConnectorWidget.TransformToAncestor( nodeWidget ).Transform( middleOfTheConnector );
             NodeWidgetViewModel nodeViewModel               = ( NodeWidgetViewModel )nodeWidget.DataContext;
-            PinWidgetViewModel  pinViewModel                = ( PinWidgetViewModel )DataContext;
+            FreeBuildViewer.DataContext.PinWidgetViewModel pinViewModel = ( FreeBuildViewer.DataContext.PinWidgetViewModel )DataContext;
             // The offset is relative to the node, so adding the node position gives canvas
             // coordinates.
             Point               connectorInCanvasPosition   = Point.Add( nodeViewModel.Position, ( Vector )ConnectorOffset );
@@ -141,7 +141,7 @@ namespace FreeBuildViewer.Widgets
         /// </summary>
         /// <param name="_graphModel">Graph container.</param>
         /// <param name="_pinModel">Pin view model.</param>
-        private bool IsValidConnection( GraphCanvasViewModel _graphModel, PinWidgetViewModel _pinModel )
+        private bool IsValidConnection( GraphCanvasViewModel _graphModel, FreeBuildViewer.DataContext.PinWidgetViewModel _pinModel )
         {
             // Check if it's input to output or output to input
             if ( _graphModel.TempConnectionStart.IsInput == _pinModel.IsInput )

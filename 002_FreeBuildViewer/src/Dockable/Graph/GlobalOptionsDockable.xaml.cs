@@ -13,6 +13,7 @@ namespace FreeBuildViewer.Dockable.Graph
         public GlobalOptionsDockable()
         {
             InitializeComponent();
+            DataContext = new GlobalContextDockableViewModel { SelectedObject = ((MainWindow)Application.Current.MainWindow).Graph.GlobalContext };
         }
     }
 }

@@ -20,19 +20,19 @@ namespace FreeBuildViewer.Dockable.Log
             Logger.NewLog += AddLog;
         }
 
-        private void AddLog(object _sender, string _message)
+        private void AddLog(object _sender, Logger.LogEvent _event)
         {
             if (Dispatcher.CheckAccess())
             {
                 // Each message is prefixed with a newline, so the text always starts with an empty
                 // line.
-                LogText += "\n" + _message;
+                LogText += "\n" + _event.Message;
             }
             else
             {
                 // Invoke blocks the logging thread until the UI thread runs this call, which
                 // re-enters AddLog and then takes the append branch.
-                Dispatcher.Invoke(new Action<object, string>(AddLog), _sender, _message);
+                Dispatcher.Invoke(new Action<object, Logger.LogEvent>(AddLog), _sender, _event);
             }
             
         }

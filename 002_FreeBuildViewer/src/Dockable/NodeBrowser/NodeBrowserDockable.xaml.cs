@@ -12,6 +12,7 @@ namespace FreeBuildViewer.Dockable.NodeBrowser
         public NodeBrowserDockable()
         {
             InitializeComponent();
+            DataContext = new NodeBrowserDockableViewModel();
         }
 
         /// <summary>
