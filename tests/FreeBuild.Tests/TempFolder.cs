@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using Xunit;
+
+// The tests share the static Logger, environment variables and the SMTP port.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace FreeBuild.Tests
 {
