@@ -86,10 +86,12 @@ namespace FreeBuildViewer.Widgets
                     return;
                 }
 
-                // Save the created connection
-                ConnectionViewModel connectionViewModel = new ConnectionViewModel(graphModel, graphModel.TempConnectionStart, pinModel);
-                // The stored start pin may be either an input or an output; the view model
-                // receives start and end in click order.
+                // Save the created connection. The stored start pin may be either an input or an
+                // output; the connection always starts at the output, whose node the runner makes
+                // the parent.
+                ConnectionViewModel connectionViewModel = graphModel.TempConnectionStart.IsOutput
+                    ? new ConnectionViewModel(graphModel, graphModel.TempConnectionStart, pinModel)
+                    : new ConnectionViewModel(graphModel, pinModel, graphModel.TempConnectionStart);
                 graphModel.AddConnection(connectionViewModel);
 
                 // Reset the connection state values
