@@ -40,7 +40,7 @@ namespace Perforce.P4
 
         public P4Command CreateCommand(string _cmd, bool _tagged, params string[] _args)
         {
-            return new P4Command(this, _cmd, _tagged, _args);
+            return new P4Command(this, _cmd, _args);
         }
 
         internal void CheckConnected()

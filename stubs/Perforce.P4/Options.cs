@@ -15,17 +15,11 @@ namespace Perforce.P4
     /// </summary>
     public class ClientCmdOptions : Options
     {
-        public ClientCmdFlags Flags { get; private set; }
-        public string Template { get; private set; }
         public string Stream { get; private set; }
-        public int ServerId { get; private set; }
 
         public ClientCmdOptions(ClientCmdFlags _flags, string _template, string _stream, int _serverId)
         {
-            Flags = _flags;
-            Template = _template;
             Stream = _stream;
-            ServerId = _serverId;
         }
     }
 }

@@ -23,14 +23,12 @@ namespace Perforce.P4
         private Connection m_Connection;
 
         public string Cmd { get; private set; }
-        public bool Tagged { get; private set; }
         public StringList Args { get; private set; }
 
-        internal P4Command(Connection _connection, string _cmd, bool _tagged, string[] _args)
+        internal P4Command(Connection _connection, string _cmd, string[] _args)
         {
             m_Connection = _connection;
             Cmd = _cmd;
-            Tagged = _tagged;
             Args = new StringList(_args);
         }
 
