@@ -1,6 +1,7 @@
 // Stand-in for the Perforce .NET API's command (see Server.cs): "sync" of
 // //path/...@N copies the depot's files at change N into the client's Root, the
-// client's stream folder mapping onto Root.
+// client's stream folder mapping onto Root, and deletes the files an earlier sync of
+// that client brought in that the depot no longer holds under that path at N.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -72,19 +73,54 @@ namespace Perforce.P4
             string[] files = recursive
                 ? (Directory.Exists(local) ? Directory.GetFiles(local, "*", SearchOption.AllDirectories) : new string[0])
                 : (File.Exists(local) ? new[] { local } : new string[0]);
+            HashSet<string> synced = new HashSet<string>();
             foreach (string file in files)
             {
                 if (!file.StartsWith(streamDir + Path.DirectorySeparatorChar))
                     continue;
-                string target = Path.Combine(_client.Root, file.Substring(streamDir.Length + 1));
+                string relative = file.Substring(streamDir.Length + 1);
+                synced.Add(relative);
+                string target = Path.Combine(_client.Root, relative);
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target, true);
+            }
+
+            // Files an earlier sync brought in that the depot no longer holds under the path go.
+            HashSet<string> have = Depot.HaveList(_depot, _client.Name);
+            lock (have)
+            {
+                foreach (string relative in have.Where(f => !synced.Contains(f)).ToList())
+                {
+                    string file = Path.Combine(streamDir, relative);
+                    if (recursive ? !file.StartsWith(local + Path.DirectorySeparatorChar) : file != local)
+                        continue;
+                    File.Delete(Path.Combine(_client.Root, relative));
+                    have.Remove(relative);
+                }
+                have.UnionWith(synced);
             }
         }
     }
 
     internal static class Depot
     {
+        private static Dictionary<string, HashSet<string>> m_HaveLists = new Dictionary<string, HashSet<string>>();
+
+        /// <summary>
+        /// The files, relative to the client's Root, that syncs of that client brought in.
+        /// </summary>
+        public static HashSet<string> HaveList(string _depot, string _clientName)
+        {
+            string key = Path.GetFullPath(_depot) + "|" + _clientName;
+            lock (m_HaveLists)
+            {
+                HashSet<string> have;
+                if (!m_HaveLists.TryGetValue(key, out have))
+                    m_HaveLists[key] = have = new HashSet<string>();
+                return have;
+            }
+        }
+
         /// <summary>
         /// The numbered sub-folders of the depot folder.
         /// </summary>

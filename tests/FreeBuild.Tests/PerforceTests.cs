@@ -16,10 +16,7 @@ namespace FreeBuild.Tests
             using (var temp = new TempFolder())
             {
                 string depot = Path.Combine(temp.Path, "depot");
-                temp.Write("depot/3/Game/main/a.txt", "change 3");
-                temp.Write("depot/7/Game/main/a.txt", "change 7");
-                temp.Write("depot/7/Game/main/sub/b.txt", "added in 7");
-                temp.Write("depot/7/Game/other/c.txt", "other stream");
+                Directory.CreateDirectory(depot);
                 Environment.SetEnvironmentVariable("P4ENVIRO", Path.Combine(temp.Path, "p4enviro"));
 
                 var global = new GlobalContext {
@@ -35,8 +32,22 @@ namespace FreeBuild.Tests
                 monitor.AddChild(sync);
                 string client = Path.Combine(global.WorkingDir, "freebuild_client");
 
+                var started = new List<IWorker>();
+                var runner = new TreeRunner(monitor, global);
+                runner.OnExecuteNodeStarted += started.Add;
+                runner.Run();
+                Assert.Equal(new IWorker[] { monitor }, started);
+                Assert.False(Directory.Exists(client));
+
+                temp.Write("depot/3/Game/main/a.txt", "change 3");
+                temp.Write("depot/3/Game/main/gone.txt", "deleted in 7");
+                temp.Write("depot/7/Game/main/a.txt", "change 7");
+                temp.Write("depot/7/Game/main/sub/b.txt", "added in 7");
+                temp.Write("depot/7/Game/other/c.txt", "other stream");
+
                 new TreeRunner(monitor, global).Run();
                 Assert.Equal("change 3", File.ReadAllText(Path.Combine(client, "a.txt")));
+                Assert.True(File.Exists(Path.Combine(client, "gone.txt")));
                 Assert.Equal(3, PersistentInfo.LoadFromFile(global.PersistentFilePath).m_LatestChangelistBuilt);
                 Assert.Equal(client, sync.Output.m_SourcePath);
                 Assert.Contains("P4PORT=" + depot, File.ReadAllLines(Path.Combine(temp.Path, "p4enviro")));
@@ -45,12 +56,11 @@ namespace FreeBuild.Tests
                 Assert.Equal("change 7", File.ReadAllText(Path.Combine(client, "a.txt")));
                 Assert.Equal("added in 7", File.ReadAllText(Path.Combine(client, "sub", "b.txt")));
                 Assert.False(File.Exists(Path.Combine(client, "c.txt")));
+                Assert.False(File.Exists(Path.Combine(client, "gone.txt")));
                 Assert.Equal(7, sync.Output.m_ChangelistId);
                 Assert.Equal(7, PersistentInfo.LoadFromFile(global.PersistentFilePath).m_LatestChangelistBuilt);
 
-                var started = new List<IWorker>();
-                var runner = new TreeRunner(monitor, global);
-                runner.OnExecuteNodeStarted += started.Add;
+                started.Clear();
                 runner.Run();
                 Assert.Equal(new IWorker[] { monitor }, started);
             }

@@ -105,10 +105,6 @@ namespace FreeBuild.Worker
 
                 string dirPath = Path.GetDirectoryName(m_Global.PersistentFilePath);
                 Directory.CreateDirectory(dirPath);
-
-                // An empty file is created so the directory and path exist before SaveToFile later
-                // writes it.
-                File.Create(m_Global.PersistentFilePath).Dispose();
             }
             Log.Logger.Info("Start monitor...");
 
