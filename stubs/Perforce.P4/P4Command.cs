@@ -111,7 +111,7 @@ namespace Perforce.P4
         /// </summary>
         public static HashSet<string> HaveList(string _depot, string _clientName)
         {
-            string key = Path.GetFullPath(_depot) + "|" + _clientName;
+            string key = ClientKey(_depot, _clientName);
             lock (m_HaveLists)
             {
                 HashSet<string> have;
@@ -119,6 +119,14 @@ namespace Perforce.P4
                     m_HaveLists[key] = have = new HashSet<string>();
                 return have;
             }
+        }
+
+        /// <summary>
+        /// A client is known by its depot folder and its name.
+        /// </summary>
+        public static string ClientKey(string _depot, string _clientName)
+        {
+            return Path.GetFullPath(_depot) + "|" + _clientName;
         }
 
         /// <summary>

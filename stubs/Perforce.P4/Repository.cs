@@ -2,7 +2,6 @@
 // the depot folder's numbered sub-folders; clients are kept by the server for the
 // life of the process.
 using System.Collections.Generic;
-using System.IO;
 
 namespace Perforce.P4
 {
@@ -55,7 +54,7 @@ namespace Perforce.P4
 
         private string Key(string _clientName)
         {
-            return Path.GetFullPath(Server.Address.Uri) + "|" + _clientName;
+            return Depot.ClientKey(Server.Address.Uri, _clientName);
         }
     }
 }
