@@ -48,7 +48,7 @@ namespace FreeBuild
             FtpWebRequest request   = (FtpWebRequest)WebRequest.Create(new Uri("ftp://" + m_ServerIp + "/" + _directory));
             request.Credentials     = m_Credentials;
             request.Method          = WebRequestMethods.Ftp.MakeDirectory;
-            request.GetResponse();
+            request.GetResponse().Close();
         }
 
         /// <summary>
@@ -96,25 +96,27 @@ namespace FreeBuild
             try
             {
                
-                Stream strm = request.GetRequestStream();
-                int contentLength;
-
-                // Read returns 0 only at end of file, so the loop copies the whole file in chunks
-                // up to the buffer size.
-                while ( ( contentLength = fs.Read( m_Buffer, 0, BUFFER_LENGTH ) ) != 0 )
+                using (Stream strm = request.GetRequestStream())
                 {
-                    strm.Write( m_Buffer, 0, contentLength );
-                }
+                    int contentLength;
 
-                strm.Close();
-                fs.Close();
+                    // Read returns 0 only at end of file, so the loop copies the whole file in
+                    // chunks up to the buffer size.
+                    while ( ( contentLength = fs.Read( m_Buffer, 0, BUFFER_LENGTH ) ) != 0 )
+                    {
+                        strm.Write( m_Buffer, 0, contentLength );
+                    }
+                }
             }
             catch ( Exception e )
             {
-                // Errors are written to the console and wait for a key, which blocks an unattended
-                // run until someone presses one.
+                // Errors are written to the console and passed on, so the upload fails.
                 Console.Write(e.ToString());
-                Console.ReadKey();
+                throw;
+            }
+            finally
+            {
+                fs.Close();
             }
         }
 

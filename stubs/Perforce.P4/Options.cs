@@ -22,4 +22,39 @@ namespace Perforce.P4
             Stream = _stream;
         }
     }
+
+    public enum ChangesCmdFlags
+    {
+        None,
+    }
+
+    public enum ChangeListStatus
+    {
+        None,
+        Submitted,
+    }
+
+    /// <summary>
+    /// Options of the changes command: the depot folder holds submitted changes only, so every
+    /// status lists them all.
+    /// </summary>
+    public class ChangesCmdOptions : Options
+    {
+        public ChangesCmdOptions(ChangesCmdFlags _flags, string _clientName, int _maxItems, ChangeListStatus _status, string _userName)
+        {
+        }
+    }
+
+    /// <summary>
+    /// A depot path such as //Game/main/... (a folder and all below it) or //Game/main/a.txt.
+    /// </summary>
+    public class FileSpec
+    {
+        internal string Path { get; private set; }
+
+        public static FileSpec DepotSpec(string _path)
+        {
+            return new FileSpec { Path = _path };
+        }
+    }
 }

@@ -70,9 +70,7 @@ namespace Perforce.P4
             string local = Depot.LocalPath(changeDir, recursive ? path.Substring(0, path.Length - 4) : path);
             string streamDir = Depot.LocalPath(changeDir, _client.Stream ?? "//");
 
-            string[] files = recursive
-                ? (Directory.Exists(local) ? Directory.GetFiles(local, "*", SearchOption.AllDirectories) : new string[0])
-                : (File.Exists(local) ? new[] { local } : new string[0]);
+            string[] files = Depot.Files(changeDir, path);
             HashSet<string> synced = new HashSet<string>();
             foreach (string file in files)
             {
@@ -142,6 +140,36 @@ namespace Perforce.P4
                     ids.Add(id);
             }
             return ids;
+        }
+
+        /// <summary>
+        /// The files under a depot path (//Game/main/... or one file) in the folder of a change.
+        /// </summary>
+        public static string[] Files(string _changeDir, string _path)
+        {
+            bool recursive = _path.EndsWith("/...");
+            string local = LocalPath(_changeDir, recursive ? _path.Substring(0, _path.Length - 4) : _path);
+            return recursive
+                ? (Directory.Exists(local) ? Directory.GetFiles(local, "*", SearchOption.AllDirectories) : new string[0])
+                : (File.Exists(local) ? new[] { local } : new string[0]);
+        }
+
+        /// <summary>
+        /// A change touches a path when the files under it, names and contents, differ from those
+        /// of the change before it.
+        /// </summary>
+        public static bool Touches(string _depot, int _id, string _path)
+        {
+            int[] before = Changelists(_depot).Where(id => id < _id).ToArray();
+            string[] now = State(Path.Combine(_depot, _id.ToString()), _path);
+            return before.Length == 0 ? now.Length > 0 : !now.SequenceEqual(State(Path.Combine(_depot, before.Max().ToString()), _path));
+        }
+
+        private static string[] State(string _changeDir, string _path)
+        {
+            return Files(_changeDir, _path)
+                .Select(file => file.Substring(_changeDir.Length) + "|" + Convert.ToBase64String(File.ReadAllBytes(file)))
+                .OrderBy(file => file, StringComparer.Ordinal).ToArray();
         }
 
         /// <summary>

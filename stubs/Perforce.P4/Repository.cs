@@ -1,7 +1,9 @@
 // Stand-in for the Perforce .NET API's repository (see Server.cs): changelists are
-// the depot folder's numbered sub-folders; clients are kept by the server for the
+// the depot folder's numbered sub-folders, those that change a file under one of the
+// given paths when paths are given; clients are kept by the server for the
 // life of the process.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Perforce.P4
 {
@@ -18,11 +20,13 @@ namespace Perforce.P4
             Connection = new Connection(_server);
         }
 
-        public IList<Changelist> GetChangelists(Options _options)
+        public IList<Changelist> GetChangelists(Options _options, params FileSpec[] _files)
         {
             List<Changelist> changelists = new List<Changelist>();
             foreach (int id in Depot.Changelists(Server.Address.Uri))
             {
+                if (_files.Length > 0 && !_files.Any(file => Depot.Touches(Server.Address.Uri, id, file.Path)))
+                    continue;
                 changelists.Add(new Changelist { Id = id });
             }
             return changelists;

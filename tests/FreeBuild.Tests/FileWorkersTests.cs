@@ -1,6 +1,8 @@
 using System.IO;
 using System.IO.Compression;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading.Tasks;
 using FreeBuild.Context;
 using FreeBuild.Worker;
 using Xunit;
@@ -73,6 +75,31 @@ namespace FreeBuild.Tests
                 }
                 Assert.Equal(zipDir, worker.Output.m_LocalVersionPath);
                 Assert.Equal(42, worker.Output.m_ChangelistId);
+            }
+        }
+
+        [Fact]
+        public void ZipFailsWhenTheVersionFolderIsMissingOrTheOldZipCannotBeDeleted()
+        {
+            using (var temp = new TempFolder())
+            {
+                temp.Write("output/Game.exe", "exe");
+                var global = new GlobalContext { WorkingDir = Path.Combine(temp.Path, "work"), CleanProjectName = "Game" };
+                Assert.Throws<DirectoryNotFoundException>(() => new ZipWorker().Run(global, Version(Path.Combine(temp.Path, "missing"))));
+
+                // An immutable file stands for one locked by another process.
+                string locked = temp.Write("work/zip/Game_Win64_00041.zip", "locked");
+                Process.Start("chattr", "+i \"" + locked + "\"").WaitForExit();
+                try
+                {
+                    Task<bool> zip = Task.Run(() => new ZipWorker().Run(global, Version(Path.Combine(temp.Path, "output"))));
+                    Assert.True(Task.WhenAny(zip, Task.Delay(30000)).Result == zip, "zip hangs on a locked file");
+                    Assert.ThrowsAny<IOException>(() => zip.GetAwaiter().GetResult());
+                }
+                finally
+                {
+                    Process.Start("chattr", "-i \"" + locked + "\"").WaitForExit();
+                }
             }
         }
     }

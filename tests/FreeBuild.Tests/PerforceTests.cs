@@ -60,9 +60,14 @@ namespace FreeBuild.Tests
                 Assert.Equal(7, sync.Output.m_ChangelistId);
                 Assert.Equal(7, PersistentInfo.LoadFromFile(global.PersistentFilePath).m_LatestChangelistBuilt);
 
+                // Change 9 touches only another stream: nothing new under the monitored path.
+                temp.Write("depot/9/Game/main/a.txt", "change 7");
+                temp.Write("depot/9/Game/main/sub/b.txt", "added in 7");
+                temp.Write("depot/9/Game/other/c.txt", "changed in 9");
                 started.Clear();
                 runner.Run();
                 Assert.Equal(new IWorker[] { monitor }, started);
+                Assert.Equal(7, PersistentInfo.LoadFromFile(global.PersistentFilePath).m_LatestChangelistBuilt);
             }
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Net.Mail;
 using FreeBuild.Context;
 using FreeBuild.Worker;
@@ -32,6 +33,16 @@ namespace FreeBuild.Tests
                     Assert.Equal("notes", File.ReadAllText(Path.Combine(version, "extra/notes.txt")));
                     Assert.Equal(42, worker.Output.m_ChangelistId);
                     Assert.Equal(Platform.Win64, worker.Output.m_Platform);
+                }
+
+                // A user without write rights: the folders exist, the upload is refused.
+                port = LoopbackServer.FreePort();
+                using (new LoopbackServer(port, "-m", "pyftpdlib", "-i", "127.0.0.1", "-p", port.ToString(), "-d", served, "-u", "builder", "-P", "secret"))
+                {
+                    var worker = new FTPPublisherWorker();
+                    worker.Init("127.0.0.1:" + port, "builder", "secret");
+                    var input = new PublishContext { m_LocalVersionPath = Path.Combine(temp.Path, "zip"), m_ChangelistId = 42, m_Platform = Platform.Win64 };
+                    Assert.Throws<WebException>(() => worker.Run(new GlobalContext { CleanProjectName = "Game" }, input));
                 }
             }
         }

@@ -79,12 +79,14 @@ namespace FreeBuild.Worker
             string args             = string.Format("-batchmode {0} -projectPath \"{1}\" -quit", buildArgument, projectPath);
 
             ProcessStartInfo start      = new ProcessStartInfo(m_UnityPath, args);
-            Process process             = Process.Start(start);
-            Info("Launch : " + m_UnityPath);
-            Info("Arguments : " + args);
-            // Unity's exit code is not checked; success is judged only by files appearing in the
-            // output folder.
-            process.WaitForExit();
+            using (Process process = Process.Start(start))
+            {
+                Info("Launch : " + m_UnityPath);
+                Info("Arguments : " + args);
+                // Unity's exit code is not checked; success is judged only by files appearing in
+                // the output folder.
+                process.WaitForExit();
+            }
 
             // Check that the output directory is not empty.
             string[] files = Directory.GetFiles(outputDirAbsPath);

@@ -48,23 +48,25 @@ namespace FreeBuild.Worker
             string archive_name = String.Format("{0}_{1}_{2}.zip", m_Global.CleanProjectName, Input.m_Platform, Changelist_id);
             var archiveUrl = String.Format("http://www.builds.example/freebuildversion/freebuild.php");
 
-            var mail = new MailMessage(this.From, this.To);
-            var client = new SmtpClient();
-            // Port 587 with SSL enabled; the host must accept authenticated submission on that
-            // port.
-            client.Port = 587;
-            client.DeliveryMethod = SmtpDeliveryMethod.Network;
-            client.Credentials = new NetworkCredential(this.Username, this.Password);
-            client.EnableSsl = true;
-            client.Host = this.Host;
+            using (var mail = new MailMessage(this.From, this.To))
+            using (var client = new SmtpClient())
+            {
+                // Port 587 with SSL enabled; the host must accept authenticated submission on that
+                // port.
+                client.Port = 587;
+                client.DeliveryMethod = SmtpDeliveryMethod.Network;
+                client.Credentials = new NetworkCredential(this.Username, this.Password);
+                client.EnableSsl = true;
+                client.Host = this.Host;
 
-            mail.Subject = String.Format("[{0}] Version {1} available on {2}", m_Global.ProjectName, Input.m_ChangelistId, Input.m_Platform);
-            mail.Body = String.Format("A new version is available to download <a href=\"{0}\">here</a>", archiveUrl);
-            mail.IsBodyHtml = true;
+                mail.Subject = String.Format("[{0}] Version {1} available on {2}", m_Global.ProjectName, Input.m_ChangelistId, Input.m_Platform);
+                mail.Body = String.Format("A new version is available to download <a href=\"{0}\">here</a>", archiveUrl);
+                mail.IsBodyHtml = true;
 
-            // Send throws on connection or authentication failure, so the output fields below are
-            // only set after a successful send.
-            client.Send(mail);
+                // Send throws on connection or authentication failure, so the output fields below
+                // are only set after a successful send.
+                client.Send(mail);
+            }
 
             Output.m_ChangelistId = Input.m_ChangelistId;
             Output.m_Platform = Input.m_Platform;

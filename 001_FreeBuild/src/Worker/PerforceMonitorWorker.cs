@@ -108,7 +108,9 @@ namespace FreeBuild.Worker
             }
             Log.Logger.Info("Start monitor...");
 
-            IList<Changelist> changeLists   = m_P4Repository.GetChangelists(null);
+            // Submitted changelists under the monitored path only.
+            ChangesCmdOptions options       = new ChangesCmdOptions(ChangesCmdFlags.None, null, 0, ChangeListStatus.Submitted, null);
+            IList<Changelist> changeLists   = m_P4Repository.GetChangelists(options, FileSpec.DepotSpec(P4PathToMonitor));
             // Only changelists above the stored id count; sorting ascending makes filtered[0] the
             // oldest new one, so changes are built one at a time in order.
             List<Changelist> filtered       = changeLists.ToList().FindAll(item => item.Id > info.m_LatestChangelistBuilt);
@@ -144,11 +146,11 @@ namespace FreeBuild.Worker
                 return;
 
             // Clears P4CONFIG so a config file cannot override the values set next for p4.exe.
-            Process.Start("p4.exe", "set P4CONFIG=").WaitForExit();
-            Process.Start("p4.exe", "set " + QuoteSetting("P4PORT", P4Server)).WaitForExit();
-            Process.Start("p4.exe", "set " + QuoteSetting("P4HOST", P4Host)).WaitForExit();
-            Process.Start("p4.exe", "set " + QuoteSetting("P4USER", P4Username)).WaitForExit();
-            Process.Start("p4.exe", "set " + QuoteSetting("P4CLIENT", P4Client)).WaitForExit();
+            using (Process p4 = Process.Start("p4.exe", "set P4CONFIG=")) p4.WaitForExit();
+            using (Process p4 = Process.Start("p4.exe", "set " + QuoteSetting("P4PORT", P4Server))) p4.WaitForExit();
+            using (Process p4 = Process.Start("p4.exe", "set " + QuoteSetting("P4HOST", P4Host))) p4.WaitForExit();
+            using (Process p4 = Process.Start("p4.exe", "set " + QuoteSetting("P4USER", P4Username))) p4.WaitForExit();
+            using (Process p4 = Process.Start("p4.exe", "set " + QuoteSetting("P4CLIENT", P4Client))) p4.WaitForExit();
 
             Server server = new Server(new ServerAddress(P4Server));
             m_P4Repository          = new P4.Repository(server);

@@ -137,31 +137,33 @@ namespace FreeBuild.Worker
             build_processInfo.RedirectStandardOutput = true;
             build_processInfo.RedirectStandardError = true;
 
-            Process build_launch = new Process();
-            build_launch.StartInfo = build_processInfo;
-            build_launch.Start();
-            // stderr is read asynchronously while stdout is read to the end, so neither pipe fills
-            // and blocks the child process.
-            var build_stderror_task = build_launch.StandardError.ReadToEndAsync();
-            string build_stdoutput = build_launch.StandardOutput.ReadToEnd();
-            build_launch.WaitForExit();
+            using (Process build_launch = new Process())
+            {
+                build_launch.StartInfo = build_processInfo;
+                build_launch.Start();
+                // stderr is read asynchronously while stdout is read to the end, so neither pipe
+                // fills and blocks the child process.
+                var build_stderror_task = build_launch.StandardError.ReadToEndAsync();
+                string build_stdoutput = build_launch.StandardOutput.ReadToEnd();
+                build_launch.WaitForExit();
 
-            string build_stderror = build_stderror_task.Result;
-            // Only one stream is logged: stdout is dropped whenever stderr has any text.
-            if (!String.IsNullOrEmpty(build_stderror))
-            {
-                Logger.Error(build_stderror);
-            }
-            else
-            {
-                Logger.Info(build_stdoutput);
-            }
+                string build_stderror = build_stderror_task.Result;
+                // Only one stream is logged: stdout is dropped whenever stderr has any text.
+                if (!String.IsNullOrEmpty(build_stderror))
+                {
+                    Logger.Error(build_stderror);
+                }
+                else
+                {
+                    Logger.Info(build_stdoutput);
+                }
 
-            // A non-zero exit code fails the step even if nothing was written to stderr.
-            if (build_launch.ExitCode != 0)
-            {
-                Logger.Info(string.Format("An error occured : return code :{0}", build_launch.ExitCode));
-                return false;
+                // A non-zero exit code fails the step even if nothing was written to stderr.
+                if (build_launch.ExitCode != 0)
+                {
+                    Logger.Info(string.Format("An error occured : return code :{0}", build_launch.ExitCode));
+                    return false;
+                }
             }
 
             // Output folder layout is OutputRelPath/platform/configuration, e.g.

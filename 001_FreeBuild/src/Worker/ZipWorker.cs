@@ -2,6 +2,7 @@ using FreeBuild.Context;
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Threading;
 
 namespace FreeBuild.Worker
 {
@@ -25,8 +26,9 @@ namespace FreeBuild.Worker
             Info("Clean up previous zip compression.");
             var zip_dir_info = new DirectoryInfo(zip_dir);
             zip_dir_info.Refresh();
-            // Deletion is retried until the folder is gone, since it can fail while files are
-            // still locked; this loops forever if it never succeeds.
+            // Deletion is retried while files are still locked, ten times a tenth of a second
+            // apart; the last error leaves the method.
+            int attempts = 0;
             while (zip_dir_info.Exists)
             {
                 try 
@@ -34,10 +36,11 @@ namespace FreeBuild.Worker
                     zip_dir_info.Delete(true);
                     zip_dir_info.Refresh();
                 }
-                catch { zip_dir_info.Refresh(); }
+                catch when (++attempts < 10) { Thread.Sleep(100); zip_dir_info.Refresh(); }
             }
 
             // Creation retried the same way until the folder exists.
+            attempts = 0;
             while(!zip_dir_info.Exists)
             {
                 try
@@ -45,7 +48,7 @@ namespace FreeBuild.Worker
                     zip_dir_info.Create();
                     zip_dir_info.Refresh();
                 }
-                catch { zip_dir_info.Refresh(); }
+                catch when (++attempts < 10) { Thread.Sleep(100); zip_dir_info.Refresh(); }
             }
 
             string Changelist_id = String.Format("{0:00000}", Input.m_ChangelistId);
@@ -63,7 +66,7 @@ namespace FreeBuild.Worker
                     ZipFile.CreateFromDirectory(Input.m_LocalVersionPath, zip_path);
                     is_zip_completed = true;
                 }
-                catch (DirectoryNotFoundException)
+                catch (DirectoryNotFoundException) when (!Directory.Exists(zip_dir))
                 {
                     Error("Zip directory not found. Create again the zip directory.");
                     zip_dir_info.Refresh();
