@@ -277,21 +277,21 @@ namespace FreeBuildViewer.DataContext
                 if (connection.StartPin.Node == _node || connection.EndPin.Node == _node)
                 {
                     DeleteConnection(connection);
-
-                    if (!HasChanged)
-                    {
-                        HasChanged = true;
-                    }
                 }
+            }
+
+            if (!HasChanged)
+            {
+                HasChanged = true;
             }
         }
 
         public void DeleteConnection(ConnectionViewModel _connection)
         {
-            // Clears the connected flag on both pins even when another connection still uses one
-            // of them.
-            _connection.StartPin.IsConnected = false;
-            _connection.EndPin.IsConnected = false;
+            // A pin stays connected while another connection still uses it.
+            Func<PinWidgetViewModel, bool> usedElsewhere = _pin => Connections.Any(_other => _other != _connection && (_other.StartPin == _pin || _other.EndPin == _pin));
+            _connection.StartPin.IsConnected = usedElsewhere(_connection.StartPin);
+            _connection.EndPin.IsConnected = usedElsewhere(_connection.EndPin);
 
             Elements.Remove(_connection);
             Connections.Remove(_connection);

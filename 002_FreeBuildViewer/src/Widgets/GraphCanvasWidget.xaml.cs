@@ -93,11 +93,12 @@ namespace FreeBuildViewer.Widgets
 
         /// <summary>
         /// Stops panning when the mouse leaves, because the middle-button release would otherwise
-        /// go unseen.
+        /// go unseen; the cursor goes back to the arrow with it.
         /// </summary>
         private void layoutRoot_MouseLeave( object sender, MouseEventArgs e )
         {
             ViewModel.IsMovingCanvas = false;
+            Cursor = Cursors.Arrow;
         }
 
         /// <summary>

@@ -183,9 +183,10 @@ namespace FreeBuildViewer.Widgets
         /// <param name="e">Parameters.</param>
         private void UserControl_GotMouseCapture(object sender, MouseEventArgs e)
         {
-            // Any capture this control gets is released at once, including the one taken on mouse
-            // down; dragging then depends on the pointer staying over the node.
-            this.ReleaseMouseCapture();
+            // A capture this control gets outside a drag is released at once; a drag keeps the one
+            // taken on mouse down, so the button release is seen off the node too.
+            if (!m_IsDragging)
+                this.ReleaseMouseCapture();
         }
 
         #endregion

@@ -36,6 +36,13 @@ namespace FreeBuildViewer.Dockable.Graph
         //========================================================
         public bool Init(List<NodeWidgetViewModel> _nodes, List<ConnectionViewModel> _connections)
         {
+            // The tree of a run in progress is left alone, and no second run starts.
+            if (m_IsRunning)
+            {
+                Logger.Error("The graph is already running.");
+                return false;
+            }
+
             List<IWorker> allWorkers = new List<IWorker>();
             foreach (var node in _nodes)
             {
@@ -72,19 +79,15 @@ namespace FreeBuildViewer.Dockable.Graph
         //========================================================
         private bool Run(GlobalContext _globalContext)
         {
-            // A second start while a run is in progress reports success without running the graph
-            // again.
-            if (m_IsRunning)
-                return true;
-
-            m_IsRunning = true;
             return m_Root.Run(_globalContext, (IContext)null);
         }
 
         public void StartAsyncRun(GlobalContext _globalContext)
         {
-            // BeginInvoke on the delegate runs Run on a thread-pool thread; AsyncRunCallback is
-            // called on that thread when it finishes.
+            // Marked on the caller's thread before the run starts, so Init refuses until this
+            // run's callback. BeginInvoke on the delegate runs Run on a thread-pool thread;
+            // AsyncRunCallback is called on that thread when it finishes.
+            m_IsRunning = true;
             m_AsyncRunner.BeginInvoke(_globalContext, AsyncRunCallback, null);
         }
 

@@ -35,6 +35,13 @@ namespace FreeBuildViewer.Dockable.Graph
         /// </summary>
         public bool Init( List<NodeWidgetViewModel> _nodes, List<ConnectionViewModel> _connections, GlobalContext _globalContext )
         {
+            // The tree of a run in progress is left alone, and no second run starts.
+            if ( m_IsRunning )
+            {
+                Logger.Error( "The graph is already running." );
+                return false;
+            }
+
             List<IWorker> workers = new List<IWorker>();
             foreach ( NodeWidgetViewModel node in _nodes )
             {
@@ -83,24 +90,17 @@ namespace FreeBuildViewer.Dockable.Graph
             }
         }
 
-        /// <summary>
-        /// Returns true without running again while a run is marked in progress.
-        /// </summary>
         private bool Run()
         {
-            if ( m_IsRunning )
-            {
-                return true;
-            }
-
-            m_IsRunning = true;
             return m_Runner.Run();
         }
 
         public void StartAsyncRun()
         {
-            // AsyncRunCallback, and so OnAsyncGraphRunOver, runs on a thread-pool thread, not the
-            // UI thread.
+            // Marked on the caller's thread before the run starts, so Init refuses until this run's
+            // callback. AsyncRunCallback, and so OnAsyncGraphRunOver, runs on a thread-pool
+            // thread, not the UI thread.
+            m_IsRunning = true;
             m_AsyncRunner.BeginInvoke( AsyncRunCallback, null );
         }
 
