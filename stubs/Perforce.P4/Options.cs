@@ -30,7 +30,6 @@ namespace Perforce.P4
 
     public enum ChangeListStatus
     {
-        None,
         Submitted,
     }
 

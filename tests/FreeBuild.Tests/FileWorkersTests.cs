@@ -1,6 +1,6 @@
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
-using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using FreeBuild.Context;
