@@ -83,16 +83,16 @@ namespace FreeBuild
         /// </summary>
         private void UploadFile(string _srcFilename, string _dstFilename)
         {
-            FileInfo F = new FileInfo(_srcFilename);
+            FileInfo fileInfo = new FileInfo(_srcFilename);
             FtpWebRequest request   = (FtpWebRequest)WebRequest.Create(new Uri("ftp://" + m_ServerIp + "/" + _dstFilename));
             request.Credentials     = m_Credentials;
             request.KeepAlive       = false;
             request.UseBinary       = true;
-            request.ContentLength   = F.Length;
+            request.ContentLength   = fileInfo.Length;
             request.Method          = WebRequestMethods.Ftp.UploadFile;
 
 
-            FileStream fs           = F.OpenRead();
+            FileStream fs           = fileInfo.OpenRead();
             try
             {
                

@@ -44,12 +44,12 @@ namespace FreeBuild.Tree
             if ( OnExecuteNodeStarted != null )
                 OnExecuteNodeStarted(_node);
 
-            bool currentNodeSuceed = false;
+            bool currentNodeSucceeded = false;
             // An exception counts as failure, so the node's children are skipped but the ended
             // event still fires.
             try
             {
-                currentNodeSuceed = _node.Run(m_Global, _input);
+                currentNodeSucceeded = _node.Run(m_Global, _input);
             }
             catch ( Exception e )
             {
@@ -59,7 +59,7 @@ namespace FreeBuild.Tree
             if ( OnExecuteNodeEnded != null )
                 OnExecuteNodeEnded(_node);
 
-            if ( !currentNodeSuceed )
+            if ( !currentNodeSucceeded )
                 return false;
 
             // Children run in insertion order and the first failing child stops its later

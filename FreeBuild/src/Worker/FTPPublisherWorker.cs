@@ -41,11 +41,11 @@ namespace FreeBuild.Worker
             this.m_WorkerName = "FTP Publisher";
         }
 
-        public bool Init(string _ftpServer, string _ftpUserName, string _ftpPasseword)
+        public bool Init(string _ftpServer, string _ftpUserName, string _ftpPassword)
         {
             this.m_FTPServer = _ftpServer;
             this.m_FTPUserName = _ftpUserName;
-            this.m_FTPPassword = _ftpPasseword;
+            this.m_FTPPassword = _ftpPassword;
             return true;
         }
 
@@ -53,26 +53,26 @@ namespace FreeBuild.Worker
         {
             // Changelist id padded to at least five digits, so 42 becomes "00042"; ids above 99999
             // keep all their digits.
-            string str = string.Format("{0:00000}", base.Input.m_ChangelistId);
-            string str1 = Path.Combine(new string[] { "www", "freebuildversion", this.m_Global.CleanProjectName, base.Input.m_Platform.ToString(), str });
-            FTPHelper fTPHelper = new FTPHelper(this.m_FTPServer, this.m_FTPUserName, this.m_FTPPassword);
-            string[] files = Directory.GetFiles(base.Input.m_LocalVersionPath, "*.*", SearchOption.AllDirectories);
-            for (int i = 0; i < (int)files.Length; i++)
+            string changelistId = string.Format("{0:00000}", Input.m_ChangelistId);
+            string remoteVersionDir = Path.Combine(new string[] { "www", "freebuildversion", this.m_Global.CleanProjectName, Input.m_Platform.ToString(), changelistId });
+            FTPHelper ftpHelper = new FTPHelper(this.m_FTPServer, this.m_FTPUserName, this.m_FTPPassword);
+            string[] files = Directory.GetFiles(Input.m_LocalVersionPath, "*.*", SearchOption.AllDirectories);
+            for (int i = 0; i < files.Length; i++)
             {
-                string str2 = files[i];
+                string localFile = files[i];
                 // Relative path is the part after the local root; the leading separator is trimmed
                 // next so Path.Combine does not treat it as rooted and drop the remote prefix.
-                string str3 = str2.Substring(base.Input.m_LocalVersionPath.Length);
-                str3 = str3.TrimStart(new char[] { '/', '\\' });
-                string str4 = Path.Combine(str1, str3);
+                string relativePath = localFile.Substring(Input.m_LocalVersionPath.Length);
+                relativePath = relativePath.TrimStart(new char[] { '/', '\\' });
+                string remoteFile = Path.Combine(remoteVersionDir, relativePath);
                 // FTP paths use forward slashes, so Windows separators from Path.Combine are
                 // swapped, e.g. "www/freebuildversion/Game/x64/00042/bin/a.dll".
-                str4 = str4.Replace('\\', '/');
-                base.Info(string.Format("Upload {0} to {1}", str2, str4));
-                fTPHelper.Publish(str2, str4);
+                remoteFile = remoteFile.Replace('\\', '/');
+                Info(string.Format("Upload {0} to {1}", localFile, remoteFile));
+                ftpHelper.Publish(localFile, remoteFile);
             }
-            base.Output.m_ChangelistId = base.Input.m_ChangelistId;
-            base.Output.m_Platform = base.Input.m_Platform;
+            Output.m_ChangelistId = Input.m_ChangelistId;
+            Output.m_Platform = Input.m_Platform;
             return true;
         }
     }

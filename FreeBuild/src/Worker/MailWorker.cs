@@ -42,11 +42,7 @@ namespace FreeBuild.Worker
 
         public override bool Execute()
         {
-            // Padded to five digits, matching the naming used by the zip step.
-            string Changelist_id = String.Format("{0:00000}", Input.m_ChangelistId);
-            // Built with the same pattern as the zip archive name but not used in the message.
-            string archive_name = String.Format("{0}_{1}_{2}.zip", m_Global.CleanProjectName, Input.m_Platform, Changelist_id);
-            var archiveUrl = String.Format("http://www.builds.example/freebuildversion/freebuild.php");
+            var archiveUrl = "http://www.builds.example/freebuildversion/freebuild.php";
 
             using (var mail = new MailMessage(this.From, this.To))
             using (var client = new SmtpClient())

@@ -8,7 +8,6 @@ using FreeBuild.CustomEditor;
 using FreeBuild.Context;
 using FreeBuild.Log;
 using Perforce.P4;
-using Dbg = System.Diagnostics;
 using P4 = Perforce.P4;
 
 namespace FreeBuild.Worker

@@ -51,8 +51,8 @@ namespace FreeBuild.Worker
                 catch when (++attempts < 10) { Thread.Sleep(100); zip_dir_info.Refresh(); }
             }
 
-            string Changelist_id = String.Format("{0:00000}", Input.m_ChangelistId);
-            string archive_name = String.Format("{0}_{1}_{2}.zip", m_Global.CleanProjectName, Input.m_Platform, Changelist_id);
+            string changelist_id = String.Format("{0:00000}", Input.m_ChangelistId);
+            string archive_name = String.Format("{0}_{1}_{2}.zip", m_Global.CleanProjectName, Input.m_Platform, changelist_id);
 
             string zip_path = Path.Combine(zip_dir, archive_name);
             bool is_zip_completed = false;
