@@ -58,8 +58,7 @@ namespace FreeBuildViewer.Converter
         {
             if (_obj.GetType() == typeof(int))
             {
-                int value = (int)_obj;
-                return value;
+                return (int)_obj;
             }
             else if(_obj.GetType() == typeof(double))
             {

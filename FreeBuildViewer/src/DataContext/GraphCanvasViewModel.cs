@@ -33,7 +33,7 @@ namespace FreeBuildViewer.DataContext
             m_Graph.AddToSelectionList(this);
         }
 
-        public virtual void onDeselected()
+        public virtual void OnDeselected()
         {
             m_Graph.RemoveFromSelectionList(this);
         }
@@ -47,7 +47,7 @@ namespace FreeBuildViewer.DataContext
             SelectableViewModel model = (SelectableViewModel)d;
             bool _newValue = (bool)e.NewValue;
 
-            if (_newValue) { model.OnSelected(); } else { model.onDeselected(); }
+            if (_newValue) { model.OnSelected(); } else { model.OnDeselected(); }
         }
     }
 
@@ -129,7 +129,7 @@ namespace FreeBuildViewer.DataContext
         /// </summary>
         private List<SelectableViewModel> Selection;
 
-        private FreeBuildViewer.Dockable.Graph.TreeRunnerWrapper m_Runner;
+        private TreeRunnerWrapper m_Runner;
 
         public GraphCanvasViewModel()
         {
@@ -166,7 +166,7 @@ namespace FreeBuildViewer.DataContext
             {
                 // Nodes are matched by their worker reference; a worker with no node is only
                 // logged.
-                var _model = Nodes.FirstOrDefault(_model2 => _model2.Worker == _worker);
+                var _model = Nodes.FirstOrDefault(_node => _node.Worker == _worker);
 
                 if(_model == null)
                 {
@@ -185,7 +185,7 @@ namespace FreeBuildViewer.DataContext
         {
             Action _act = () =>
             {
-                var _model = Nodes.FirstOrDefault(_model2 => _model2.Worker == _worker);
+                var _model = Nodes.FirstOrDefault(_node => _node.Worker == _worker);
 
                 if (_model == null)
                 {
@@ -200,10 +200,10 @@ namespace FreeBuildViewer.DataContext
             Dispatcher.BeginInvoke(_act);
         }
 
-        public void AddNode(NodeWidgetViewModel _Node)
+        public void AddNode(NodeWidgetViewModel _node)
         {
-            Nodes.Add(_Node);
-            Elements.Add(_Node);
+            Nodes.Add(_node);
+            Elements.Add(_node);
 
             if (!HasChanged)
             {
@@ -211,14 +211,14 @@ namespace FreeBuildViewer.DataContext
             }
         }
 
-        public void AddConnection(ConnectionViewModel _Connection)
+        public void AddConnection(ConnectionViewModel _connection)
         {
             // Both pins must be non-null; they are flagged before the connection is stored.
-            _Connection.StartPin.IsConnected = true;
-            _Connection.EndPin.IsConnected = true;
+            _connection.StartPin.IsConnected = true;
+            _connection.EndPin.IsConnected = true;
 
-            Connections.Add(_Connection);
-            Elements.Add(_Connection);
+            Connections.Add(_connection);
+            Elements.Add(_connection);
 
             if (!HasChanged)
             {
@@ -478,13 +478,13 @@ namespace FreeBuildViewer.DataContext
 
             // Only properties with a saved value of the same name are set; a value whose type does
             // not match the property makes SetValue throw.
-            foreach (var t_Reflection in t_Properties)
+            foreach (var t_Property in t_Properties)
             {
-                var t_ParamStateValue = _state.m_GlobalContext.Find(item => item.m_Name == t_Reflection.Name);
+                var t_ParamStateValue = _state.m_GlobalContext.Find(item => item.m_Name == t_Property.Name);
                 if (t_ParamStateValue == null)
                     continue;
 
-                t_Reflection.SetValue(GlobalContext, t_ParamStateValue.m_Value);
+                t_Property.SetValue(GlobalContext, t_ParamStateValue.m_Value);
             }
         }
 
@@ -496,17 +496,17 @@ namespace FreeBuildViewer.DataContext
         {
             var t_Properties = _obj.GetType().GetProperties();
 
-            foreach (var t_Reflection in t_Properties)
+            foreach (var t_Property in t_Properties)
             {
                 // filtering only the property that is displayable in the graph.
-                var t_Brows = t_Reflection.GetCustomAttribute<System.ComponentModel.BrowsableAttribute>();
+                var t_Browsable = t_Property.GetCustomAttribute<System.ComponentModel.BrowsableAttribute>();
 
-                if (t_Brows != null && t_Brows.Browsable)
+                if (t_Browsable != null && t_Browsable.Browsable)
                 {
                     ParameterState _parameterState = new ParameterState();
 
-                    _parameterState.m_Name = t_Reflection.Name;
-                    _parameterState.m_Value = t_Reflection.GetValue(_obj);
+                    _parameterState.m_Name = t_Property.Name;
+                    _parameterState.m_Value = t_Property.GetValue(_obj);
 
                     _outParamList.Add(_parameterState);
                 }

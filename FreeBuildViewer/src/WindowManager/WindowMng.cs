@@ -49,10 +49,6 @@ namespace FreeBuildViewer.WindowManager
                 return null;
             }
 
-            MainWindow mainWindow = ((MainWindow)System.Windows.Application.Current.MainWindow);
-            double mainWindowWidth = mainWindow.ActualWidth;
-            double mainWindowHeight = mainWindow.ActualHeight;
-
             LayoutAnchorable anchor = new LayoutAnchorable();
             anchor.Content = newWindow;
 

@@ -3,7 +3,7 @@ using System.Windows;
 namespace FreeBuildViewer.Dockable.Graph
 {
     /// <summary>
-    /// Logique d'interaction pour GlobalContextDockable.xaml
+    /// Interaction logic for GlobalOptionsDockable.xaml
     /// </summary>
     public partial class GlobalOptionsDockable
     {

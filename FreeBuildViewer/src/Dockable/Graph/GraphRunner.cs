@@ -53,10 +53,10 @@ namespace FreeBuildViewer.Dockable.Graph
             }
             foreach (var connection in _connections)
             {
-                (connection.StartPin.Node.Worker as IWorker).AddChild(connection.EndPin.Node.Worker as IWorker);
+                connection.StartPin.Node.Worker.AddChild(connection.EndPin.Node.Worker);
                 // A worker that is the end of any connection has a parent, so it cannot be the
                 // root; what is left in the list are the parentless workers.
-                allWorkers.Remove((connection.EndPin.Node.Worker as IWorker));
+                allWorkers.Remove(connection.EndPin.Node.Worker);
             }
 
             // Zero candidates (empty graph or a cycle) and several disconnected roots are both
@@ -79,7 +79,7 @@ namespace FreeBuildViewer.Dockable.Graph
         //========================================================
         private bool Run(GlobalContext _globalContext)
         {
-            return m_Root.Run(_globalContext, (IContext)null);
+            return m_Root.Run(_globalContext, null);
         }
 
         public void StartAsyncRun(GlobalContext _globalContext)
